@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class JudgeStart : MonoBehaviour {
+	void Start () {
+    }
+}
