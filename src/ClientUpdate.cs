@@ -16,7 +16,6 @@ public class AssetFileDes {
     public string md5 { get; private set; }
     public int length { get; private set; }
 }
-public delegate void UpdateFinish();
 public partial class ClientUpdate {
     public static readonly string fontFileName = "simhei.assetbundle";
     public static readonly string versionFileName = "version.assetbundle";

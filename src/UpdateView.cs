@@ -2,9 +2,6 @@ using UnityEngine;
 using System;
 using UnityEngine;
 using System.IO;
-using Component.Event;
-using Net.Share;
-using Net.Client;
 using System.Runtime.CompilerServices;
 /// <summary>
 /// Update screen: shows download progress and versions, animates lights, warns on network stalls,
