@@ -97,7 +97,7 @@ namespace UnityEngine
         internal static void Write(object message, string stackTrace, LogType type)
         {
             string text = message == null ? "Null" : message.ToString();
-            Console.Error.WriteLine(type + ": " + text);
+            Console.Error.WriteLine(type + ": " + text + (type == LogType.Exception ? "\n" + stackTrace : ""));
             Application.Log(text, stackTrace, type);
         }
     }
