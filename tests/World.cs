@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using UnityEngine;
@@ -17,9 +18,19 @@ public static class World
     public static string Sandbox { get { return Path.Combine(DataPath, "StreamingAssets"); } }
     public static Transform Ui;
 
+    // The scripts' static state as it starts; Scene puts it back, with new empty collections.
+    private static readonly Dictionary<FieldInfo, object> Statics = new Dictionary<FieldInfo, object>();
+
     static World()
     {
         Application.persistentDataPath = DataPath;
+        foreach (Type type in new Type[] { typeof(AppStart), typeof(OutLog2), typeof(ClientUpdate), typeof(Com.Plugins.HttpUtils2) }) {
+            foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)) {
+                if (!field.IsInitOnly && !field.IsLiteral) {
+                    Statics[field] = field.GetValue(null);
+                }
+            }
+        }
     }
 
     /// <summary>
@@ -29,8 +40,9 @@ public static class World
     public static GameObject Scene(RuntimePlatform platform, string cdn, string packageVersion = "res:1.0.0", bool newLoginPlayer = false)
     {
         Engine.Reset();
-        foreach (Type type in new Type[] { typeof(AppStart), typeof(OutLog2), typeof(ClientUpdate), typeof(Com.Plugins.HttpUtils2) }) {
-            type.TypeInitializer.Invoke(null, null);
+        foreach (KeyValuePair<FieldInfo, object> field in Statics) {
+            object value = field.Value;
+            field.Key.SetValue(null, value == null || value is string || value.GetType().IsValueType ? value : Activator.CreateInstance(value.GetType()));
         }
         Application.platform = platform;
         if (Directory.Exists(DataPath)) {
@@ -100,8 +112,8 @@ public static class World
 }
 
 /// <summary>
-/// HTTP/1.1 on 127.0.0.1: answers GETs from Files by path (the query and, for proxied requests,
-/// scheme and host left out), 404 otherwise; answers every POST with 200; records each request.
+/// HTTP/1.1 on 127.0.0.1: answers GETs from Files by path and query, else by path (for proxied
+/// requests, scheme and host left out), 404 otherwise; answers every POST with 200; records each request.
 /// </summary>
 public sealed class TestServer : IDisposable
 {
@@ -147,12 +159,9 @@ public sealed class TestServer : IDisposable
                     lock (Requests) {
                         Requests.Add(request[0] + " " + WebUtility.UrlDecode(request[1]) + " " + WebUtility.UrlDecode(new string(body)));
                     }
-                    string path = request[1].Split('?')[0];
-                    if (path.StartsWith("http://")) {
-                        path = path.Substring(path.IndexOf('/', 7));
-                    }
+                    string target = request[1].StartsWith("http://") ? request[1].Substring(request[1].IndexOf('/', 7)) : request[1];
                     byte[] content;
-                    bool found = Files.TryGetValue(path, out content) || request[0] == "POST";
+                    bool found = Files.TryGetValue(target, out content) || Files.TryGetValue(target.Split('?')[0], out content) || request[0] == "POST";
                     content = content ?? new byte[0];
                     byte[] head = Encoding.ASCII.GetBytes((found ? "HTTP/1.1 200 OK" : "HTTP/1.1 404 Not Found")
                         + "\r\nContent-Length: " + content.Length + "\r\nConnection: close\r\n\r\n");

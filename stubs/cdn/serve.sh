@@ -1,11 +1,10 @@
 #!/usr/bin/env bash
 # Stand-in for the game's CDN: lays out a folder whose StreamingAssets/ holds version 1.0.1, the
-# asset list and the code library it lists (stubs/Main's DLL, built first), then serves it with
-# python3 -m http.server on 127.0.0.1. Usage: serve.sh [port] (8080 by default).
+# asset list and the code library it lists (stubs/Main's DLL, built by `dotnet build example`), then
+# serves it with python3 -m http.server on 127.0.0.1. Usage: serve.sh [port] (8080 by default).
 set -euo pipefail
 port=${1:-8080}
 here=$(cd "$(dirname "$0")" && pwd)
-dotnet build "$here/../Main" -nologo -v q >/dev/null
 dll="$here/../Main/bin/Debug/net10.0/Main.dll"
 dir=$(mktemp -d)
 mkdir -p "$dir/StreamingAssets/StreamingAssets"
