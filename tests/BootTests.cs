@@ -55,6 +55,14 @@ public class BootTests
             Engine.RunFrame(0.033f);
         }
         Assert.DoesNotContain(logs, log => log.StartsWith("Main started"));
+
+        using (TestServer cdn = Cdn("apk:1.0\nres:1.0.1\n")) {
+            cdn.Files.Remove("/StreamingAssets/StreamingAssets/assembly-csharp.assetbundle");
+            World.Boot(RuntimePlatform.LinuxPlayer, cdn.Url);
+            Assert.True(World.RunUntil(() => World.Active("confirm")));
+            Assert.EndsWith("（1007）", World.Text("confirm/lblConfirm"));
+            Assert.False(ClientUpdate.updateFinish);
+        }
     }
 
     [Fact]

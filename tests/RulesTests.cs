@@ -34,6 +34,22 @@ public class RulesTests
     }
 
     [Fact]
+    public void StringToJsonParsesOrReportsTheError()
+    {
+        World.Scene(RuntimePlatform.LinuxPlayer, World.DeadUrl());
+        bool isParse;
+        string error;
+        LitJson.JsonData json = Com.Plugins.HelperView.StringToJson("{\"cli\":\"1.2.3.4\",\"dns\":[\"5.6.7.8\"]}", out isParse, out error);
+        Assert.True(isParse);
+        Assert.Null(error);
+        Assert.Equal("5.6.7.8", json["dns"][0].ToString());
+
+        Assert.Null(Com.Plugins.HelperView.StringToJson("{\"cli\":", out isParse, out error));
+        Assert.False(isParse);
+        Assert.StartsWith("to json error:", error);
+    }
+
+    [Fact]
     public void FileHelpersWriteReadAndPreferTheSandbox()
     {
         World.Scene(RuntimePlatform.LinuxPlayer, World.DeadUrl());
