@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (not Unity): objects, components and the scene tree.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
