@@ -148,7 +148,7 @@ public partial class ClientUpdate {
             OutLog2.Info("streamingApkVersion=" + streamingApkVersion + ",streamingAssetVersion=" + streamingAssetVersion);
         }
         //如果安装包中的资源文件版本大于沙盒中存储的版本，则删除沙盒中资源
-        if (streamingApkVersion.CompareTo(localApkVersion) > 0 || ParserVersion(streamingAssetVersion, localAssetVersion) > 0) {
+        if (ParserVersion(streamingApkVersion, localApkVersion) > 0 || ParserVersion(streamingAssetVersion, localAssetVersion) > 0) {
             if (storeDir.Exists) {
                 foreach (DirectoryInfo dir in storeDir.GetDirectories()) {
                     try {
@@ -166,6 +166,7 @@ public partial class ClientUpdate {
                 }
             }
             localAssetVersion = streamingAssetVersion;
+            localApkVersion = streamingApkVersion;
             string fileName = ClientUpdate.downloadDir + "/" + versionFileName;
             string fileNameStream = UnityEngine.Application.streamingAssetsPath + "/" + versionFileName;
             UDebug.Log("fileName=" + fileName);
@@ -173,7 +174,7 @@ public partial class ClientUpdate {
             try {
                 if (UnityEngine.Application.platform == UnityEngine.RuntimePlatform.WindowsEditor) {
                     if (System.IO.File.Exists(fileNameStream)) {
-                        System.IO.File.Copy(fileNameStream, fileName);
+                        System.IO.File.Copy(fileNameStream, fileName, true);
                     }
                 } else {
                     CreateFile(UnityEngine.Application.persistentDataPath, ClientUpdate.versionFileName, apkVersionAsset.bytes);
@@ -196,7 +197,8 @@ public partial class ClientUpdate {
         String[] arrlocVer = localVer.Split('.');
         if (arrSerVer.Length != arrlocVer.Length) {
             UnityEngine.Debug.Log("ClientUpdate::ParserVersion, arrSerVer.Length != arrlocVer.Length, serverVer = " + serverVer + ", localVer = " + localVer);
-            return -1;
+            int length = Math.Max(arrSerVer.Length, arrlocVer.Length);
+            return ParserVersion(serverVer + new StringBuilder().Insert(0, ".0", length - arrSerVer.Length), localVer + new StringBuilder().Insert(0, ".0", length - arrlocVer.Length));
         }
 
         int i = 0;

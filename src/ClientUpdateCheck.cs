@@ -63,7 +63,7 @@ public partial class ClientUpdate {
         UpdateView.Instance.SetNewVersion(LatestStreamVersion);
 
         //安装包版本低于服务器，需下载新安装包
-        if (serverApkVersion.CompareTo(localApkVersion) > 0) {
+        if (ParserVersion(serverApkVersion, localApkVersion) > 0) {
             UpdateView.Instance.OpenConfirm(UpdateView.Instance.IOSUpdateViewText);
             yield break;
         }

@@ -1,5 +1,6 @@
 using System.IO;
 using System;
+using System.Globalization;
 using UnityEngine;
 public class FileUtils {
     /// <summary>
@@ -49,7 +50,7 @@ public class FileUtils {
                 dirinfo.Create();
             }
             FileInfo info = new FileInfo(fullPath);
-            stream = new FileStream(info.FullName, FileMode.OpenOrCreate, FileAccess.Write);
+            stream = new FileStream(info.FullName, FileMode.Create, FileAccess.Write);
             stream.Write(bytes, 0, bytes.Length);
             stream.Flush();
             isCreated = true;
@@ -93,25 +94,25 @@ public class FileUtils {
         } else if (type == typeof(string)) {
             return value;
         } else if (type == typeof(int)) {
-            return Convert.ToInt32(Convert.ToDouble(value));
+            return Convert.ToInt32(Convert.ToDouble(value, CultureInfo.InvariantCulture));
         } else if (type == typeof(float)) {
-            return float.Parse(value);
+            return float.Parse(value, CultureInfo.InvariantCulture);
         } else if (type == typeof(byte)) {
-            return Convert.ToByte(Convert.ToDouble(value));
+            return Convert.ToByte(Convert.ToDouble(value, CultureInfo.InvariantCulture));
         } else if (type == typeof(sbyte)) {
-            return Convert.ToSByte(Convert.ToDouble(value));
+            return Convert.ToSByte(Convert.ToDouble(value, CultureInfo.InvariantCulture));
         } else if (type == typeof(uint)) {
-            return Convert.ToUInt32(Convert.ToDouble(value));
+            return Convert.ToUInt32(Convert.ToDouble(value, CultureInfo.InvariantCulture));
         } else if (type == typeof(short)) {
-            return Convert.ToInt16(Convert.ToDouble(value));
+            return Convert.ToInt16(Convert.ToDouble(value, CultureInfo.InvariantCulture));
         } else if (type == typeof(long)) {
-            return Convert.ToInt64(Convert.ToDouble(value));
+            return Convert.ToInt64(decimal.Parse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture));
         } else if (type == typeof(ushort)) {
-            return Convert.ToUInt16(Convert.ToDouble(value));
+            return Convert.ToUInt16(Convert.ToDouble(value, CultureInfo.InvariantCulture));
         } else if (type == typeof(ulong)) {
-            return Convert.ToUInt64(Convert.ToDouble(value));
+            return Convert.ToUInt64(decimal.Parse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture));
         } else if (type == typeof(double)) {
-            return double.Parse(value);
+            return double.Parse(value, CultureInfo.InvariantCulture);
         } else if (type == typeof(bool)) {
             if (value == "0") {
                 return false;

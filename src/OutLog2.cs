@@ -389,7 +389,7 @@ public class OutLog2 : MonoBehaviour
 
 	public static ulong GetTimestamp()
 	{
-		return (ulong)(System.DateTime.Now - new DateTime(190, 1, 1, 0, 0, 0, 0)).TotalSeconds;
+		return (ulong)(System.DateTime.Now - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalSeconds;
 	}
 
 	/// <summary>
@@ -404,7 +404,7 @@ public class OutLog2 : MonoBehaviour
 		if (reportLogTime == 0 || currTime > reportLogTime + ReportLogTick)
 		{
 			reportLogTime = currTime;
-			if (IsReportBug || !AppStart.IsFormalServer)
+			if (Application.platform == RuntimePlatform.Android && (IsReportBug || !AppStart.IsFormalServer))
 			{
 				if (isExcept)
 				{
@@ -416,11 +416,10 @@ public class OutLog2 : MonoBehaviour
 
 		if (uploadLogTime == 0 || currTime > uploadLogTime + UploadLogTick)
 		{
-			// IsMustUpload forces one upload even when IsUploadLog is off. It is reset here, so
-			// uploadBug always reads it as false and sends "0".
+			// IsMustUpload forces one upload even when IsUploadLog is off. uploadBug sends it as
+			// force and then resets it.
 			if (IsMustUpload || IsUploadLog)
 			{
-				IsMustUpload = false;
 				uploadLogTime = currTime;
 				string bugMsg = getBugMsg(msg);
 				if (!string.IsNullOrEmpty(UploadLogUrl))
@@ -441,6 +440,7 @@ public class OutLog2 : MonoBehaviour
 		WWWForm form = new WWWForm();
 		string serverId = string.Empty;
 		string force = IsMustUpload ? "1" : "0";
+		IsMustUpload = false;
 		string time = GetTimestamp().ToString();
 		string md5 = "YOUR_VERIFY_KEY";
 		form.AddField("serverId", serverId);
@@ -522,8 +522,7 @@ public class OutLog2 : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Parameters are appended without URL encoding. A device model containing spaces or '&amp;'
-	/// reaches the server as-is.
+	/// Parameter values are URL-encoded, so a device model with spaces or '&amp;' reaches the server intact.
 	/// </summary>
 	private static IEnumerator uploadEvent(string code)
 	{
@@ -558,11 +557,11 @@ public class OutLog2 : MonoBehaviour
 		{
 			if (isFirst)
 			{
-				sb.Append(key).Append("=").Append(value);
+				sb.Append(key).Append("=").Append(Uri.EscapeDataString(value));
 			}
 			else
 			{
-				sb.Append("&").Append(key).Append("=").Append(value);
+				sb.Append("&").Append(key).Append("=").Append(Uri.EscapeDataString(value));
 			}
 		}
 	}
@@ -653,7 +652,9 @@ public class OutLog2 : MonoBehaviour
 		if (jo != null)
 		{
 			jo.CallStatic("unityBugAlert", new object[] { msg });
+			jo.Dispose();
 		}
+		jc.Dispose();
 	}
 
 	private static Dictionary<string, float> codeTimeDic = new Dictionary<string, float>();

@@ -68,8 +68,9 @@ public class BootTests
     [Fact]
     public void NewerServerApkAsksForTheNewVersion()
     {
-        using (TestServer cdn = Cdn("apk:1.1\nres:1.0.1\n")) {
+        using (TestServer cdn = Cdn("apk:1.10\nres:1.0.1\n")) {
             World.Boot(RuntimePlatform.LinuxPlayer, cdn.Url);
+            File.WriteAllText(Application.streamingAssetsPath + "/version.assetbundle", "apk:1.9\nres:1.0.0\n");
             List<string> logs = Logs();
             Assert.True(World.RunUntil(() => World.Active("confirm")));
             Assert.Equal(UpdateView.Instance.IOSUpdateViewText, World.Text("confirm/lblConfirm"));
@@ -81,15 +82,20 @@ public class BootTests
     [Fact]
     public void NewerPackageEmptiesTheSandbox()
     {
-        using (TestServer cdn = Cdn("apk:1.0\nres:1.0.2\n")) {
-            World.Scene(RuntimePlatform.LinuxPlayer, cdn.Url, "res:1.0.2").AddComponent<AppStart>();
-            Directory.CreateDirectory(World.Sandbox + "/old");
-            File.WriteAllText(World.Sandbox + "/version.assetbundle", "apk:1.0\nres:1.0.1\n");
-            File.WriteAllText(World.Sandbox + "/old/stale.txt", "stale");
-            List<string> logs = Logs();
-            Assert.True(World.RunUntil(() => logs.Contains("Main started: the game's code is running")));
-            Assert.False(Directory.Exists(World.Sandbox + "/old"));
-            Assert.Equal("当前版本：1.0.2", World.Text("btnVersion2/lblVersion"));
+        // Newer resources in the package, then a newer apk version (1.10 after 1.9).
+        foreach (string[] versions in new string[][] { new string[] { "apk:1.0\nres:1.0.1\n", "apk:1.0\nres:1.0.2\n" },
+            new string[] { "apk:1.9\nres:1.0.2\n", "apk:1.10\nres:1.0.2\n" } }) {
+            using (TestServer cdn = Cdn(versions[1])) {
+                World.Boot(RuntimePlatform.LinuxPlayer, cdn.Url);
+                File.WriteAllText(Application.streamingAssetsPath + "/version.assetbundle", versions[1]);
+                Directory.CreateDirectory(World.Sandbox + "/old");
+                File.WriteAllText(World.Sandbox + "/version.assetbundle", versions[0]);
+                File.WriteAllText(World.Sandbox + "/old/stale.txt", "stale");
+                List<string> logs = Logs();
+                Assert.True(World.RunUntil(() => logs.Contains("Main started: the game's code is running")));
+                Assert.False(Directory.Exists(World.Sandbox + "/old"));
+                Assert.Equal("当前版本：1.0.2", World.Text("btnVersion2/lblVersion"));
+            }
         }
     }
 

@@ -38,6 +38,8 @@ public class LogTests
             foreach (string field in new string[] { "serverId=&", "bug=", "&force=0&", "&time=", "&verify=" }) {
                 Assert.Contains(field, bug);
             }
+            long time = long.Parse(bug.Substring(bug.IndexOf("&time=") + 6).Split('&')[0]);
+            Assert.InRange(time, DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 86400, DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 86400);
             Assert.Contains("bug=code$1005$404 Not Found$", server.Received("POST /upload_tip")[0]);
             Assert.Contains("code=1005&code_msg=404 Not Found&", server.Received("POST /upload_apm")[0]);
         }

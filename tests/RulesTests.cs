@@ -10,7 +10,7 @@ public class RulesTests
         Assert.Equal(1, ClientUpdate.ParserVersion("1.0.10", "1.0.9"));
         Assert.Equal(-1, ClientUpdate.ParserVersion("1.0.9", "1.1.0"));
         Assert.Equal(0, ClientUpdate.ParserVersion("1.0.1", "1.0.1"));
-        Assert.Equal(-1, ClientUpdate.ParserVersion("1.0.2", "1.0"));
+        Assert.Equal(1, ClientUpdate.ParserVersion("1.0.2", "1.0"));
     }
 
     [Fact]
@@ -31,6 +31,19 @@ public class RulesTests
         Assert.Equal(true, FileUtils.GetValue("True", typeof(bool)));
         Assert.Equal((byte)1, FileUtils.GetValue("1", typeof(Level)));
         Assert.Null(FileUtils.GetValue("1", typeof(object)));
+        Assert.Equal(9007199254740993L, FileUtils.GetValue("9007199254740993", typeof(long)));
+        Assert.Equal(ulong.MaxValue, FileUtils.GetValue("18446744073709551615", typeof(ulong)));
+
+        // The server writes numbers with a dot whatever the device's language.
+        System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try {
+            Assert.Equal(2.5f, FileUtils.GetValue("2.5", typeof(float)));
+            Assert.Equal(2.5, FileUtils.GetValue("2.5", typeof(double)));
+            Assert.Equal((short)25, FileUtils.GetValue("2.5e1", typeof(short)));
+        } finally {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]
@@ -60,6 +73,9 @@ public class RulesTests
         Assert.True(FileUtils.CreateFile(World.Sandbox, "/sub/a.txt", System.Text.Encoding.UTF8.GetBytes("hello")));
         Assert.Equal("hello", FileUtils.LoadFile(World.Sandbox + "/sub/a.txt"));
         Assert.Equal(string.Empty, FileUtils.LoadFile(World.Sandbox + "/none.txt"));
+
+        FileUtils.CreateFile(World.Sandbox, "/sub/a.txt", System.Text.Encoding.UTF8.GetBytes("hi"));
+        Assert.Equal("hi", FileUtils.LoadFile(World.Sandbox + "/sub/a.txt"));
 
         FileUtils.CreateFile(World.Sandbox, "/a.txt", new byte[] { 1 });
         Assert.Equal("file:///" + Application.persistentDataPath + "/StreamingAssets/", FileUtils.GetAssetBundlePath("a.txt"));

@@ -181,6 +181,11 @@ namespace UnityEngine
         {
             Call(methodName, args);
         }
+
+        /// <summary>No Java reference is held here, so there is nothing to release.</summary>
+        public void Dispose()
+        {
+        }
     }
 
     public class AndroidJavaClass : AndroidJavaObject

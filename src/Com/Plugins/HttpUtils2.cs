@@ -52,6 +52,7 @@ namespace Com.Plugins
 				// 域名错误
 				if (www.error.Contains ("UnknownHost")) {
 					string oldDns = GetDns (url);
+					www.Dispose ();
 					string dnsUrl = "http://119.29.29.29/d?dn=" + oldDns;
 
 					WWW dnsWWW = new WWW (dnsUrl);
@@ -66,7 +67,7 @@ namespace Com.Plugins
 
 					string newDns = string.Empty;
 					if (isAssetbundle) {
-						newDns = GetIP (dnsWWW.assetBundle.LoadAllAssets<TextAsset> () [0].text);
+						newDns = GetIP (System.Text.Encoding.UTF8.GetString (dnsWWW.bytes));
 					} else {
 						newDns = GetIP (System.Text.Encoding.UTF8.GetString (dnsWWW.bytes));
 					}
@@ -185,6 +186,7 @@ namespace Com.Plugins
 			if (countDic.ContainsKey(url) && countDic [url] < BGP_COUNT && countDic [url] > 0) {
 				Request (url, onDone, onFail, isAssetbundle);
 			} else {
+				countDic [url] = 0;
 				onFail (error);
 			}
 		}
