@@ -65,12 +65,7 @@ namespace Com.Plugins
 						yield break;
 					}
 
-					string newDns = string.Empty;
-					if (isAssetbundle) {
-						newDns = GetIP (System.Text.Encoding.UTF8.GetString (dnsWWW.bytes));
-					} else {
-						newDns = GetIP (System.Text.Encoding.UTF8.GetString (dnsWWW.bytes));
-					}
+					string newDns = GetIP (System.Text.Encoding.UTF8.GetString (dnsWWW.bytes));
 					dnsWWW.Dispose ();
 
 					#region 采用代理请求url
