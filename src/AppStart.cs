@@ -1,7 +1,4 @@
 using System.Collections;
-using UC = UnityEngine.Component;
-using UO = UnityEngine.Object;
-using UGO = UnityEngine.GameObject;
 
 public class AppStart : UnityEngine.MonoBehaviour {
     public static int RunMode = 0;

@@ -1,8 +1,6 @@
 using UnityEngine;
 using System;
-using UnityEngine;
 using System.IO;
-using System.Runtime.CompilerServices;
 /// <summary>
 /// Update screen: shows download progress and versions, animates lights, warns on network stalls,
 /// and hides a resource-clearing action behind repeated taps.

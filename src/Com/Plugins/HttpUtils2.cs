@@ -5,7 +5,6 @@ using System;
 using System.Net;
 using System.IO;
 using System.Text;
-using Com.Plugins;
 /// <summary>
 /// 支持http dns，解决一个网络调用以及加载网络图片方法
 /// 当前方法限定支持一种网络请求：
