@@ -135,7 +135,7 @@ public class OutLog2 : MonoBehaviour
 	/// </summary>
 	private void InitLogFile()
 	{
-		AddLevel(5);
+		AddLevel(ALL);
 		if (Application.platform != RuntimePlatform.WindowsEditor && Application.platform != RuntimePlatform.OSXEditor)
 		{
 			ClearLog();
