@@ -29,8 +29,7 @@ public class AppStart : UnityEngine.MonoBehaviour {
     }
     
     private static string GetBigVersion() {
-        string str = "ccdzz";
-        return str;
+        return "ccdzz";
     }
 
     /// <summary>
