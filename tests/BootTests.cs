@@ -125,11 +125,11 @@ public class BootTests
             Assert.Equal("404 Not Found", error);
             Assert.Equal(3, server.Received("GET /missing.txt").Count);
 
-            string text2 = null;
+            string foundText = null;
             server.Files["/found.txt"] = Encoding.UTF8.GetBytes("found");
-            Com.Plugins.HttpUtils2.Request(server.Url + "found.txt", (text, bytes) => text2 = text, e => text2 = e);
-            Assert.True(World.RunUntil(() => text2 != null));
-            Assert.Equal("found", text2);
+            Com.Plugins.HttpUtils2.Request(server.Url + "found.txt", (text, bytes) => foundText = text, e => foundText = e);
+            Assert.True(World.RunUntil(() => foundText != null));
+            Assert.Equal("found", foundText);
         }
     }
 }
